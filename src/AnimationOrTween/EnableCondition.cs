@@ -1,0 +1,11 @@
+namespace AnimationOrTween
+{
+	public enum EnableCondition
+	{
+		/// <summary>
+		/// DoNothing is 0 and so the default value.
+		/// </summary>
+		DoNothing,
+		EnableThenPlay
+	}
+}

@@ -1,0 +1,7 @@
+public interface IVideoBackgroundEventHandler
+{
+	/// <summary>
+	/// Notified whenever the video background configuration changes.
+	/// </summary>
+	void OnVideoBackgroundConfigChanged();
+}
