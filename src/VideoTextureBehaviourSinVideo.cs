@@ -181,6 +181,7 @@ public class VideoTextureBehaviourSinVideo : MonoBehaviour, IVideoBackgroundEven
 
         //para moviles
         gameObject.renderer.material.mainTexture = mTexture;
+        QCARRenderer.Instance.SetVideoBackgroundTexture(mTexture);
         
     }
 	
