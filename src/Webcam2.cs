@@ -98,14 +98,17 @@ public class Webcam2 : MonoBehaviour {
 
 
 	public void ShowCamera() {
+		refMainAPlicacion.activarCamara();
     }
 	
 	public void HideCamera() {
 		print("Camera Stop");
+		refMainAPlicacion.desactivarCamara();
 	}
 
     public void PauseCamera()
     {
+        refMainAPlicacion.desactivarCamara();
     }
     
     /// <summary>
