@@ -304,6 +304,7 @@ public class Producto2 : MonoBehaviour
                                             if( currentRespuesta != -1 )
                                             {
                                                 ContenidoRespuestasEncuestas.transform.GetChild(currentPregunta).gameObject.SetActive(false);
+                                                strPregutaEncuesta = ContenidoRespuestasEncuestas.transform.GetChild(currentPregunta).FindChild("Etiqueta").GetComponent<UILabel>().text;
                                                 currentPregunta++;
                                                 strRespuestasEncuesta += "&Encuesta" + currentPregunta + "=" + strPregutaEncuesta + "&Valor"+ currentPregunta + "=" + (currentRespuesta+1);
                                                 
