@@ -120,6 +120,10 @@ public static class Escena
 		Boton("BtnFoto", contenidoSplash, splash, "modoFoto");
 		Boton("BtnCatalogo", contenidoSplash, splash, "abrirCatalogo");
 		Boton("BtnAyuda", contenidoSplash, splash, "mostrarAyuda");
+		Boton("BtnEjemplo1", contenidoSplash, splash, "mostrarEjemplo1");
+		Boton("BtnEjemplo2", contenidoSplash, splash, "mostrarEjemplo2");
+		Boton("BtnVideoEjemplo", contenidoSplash, splash, "mostrarVideoEjemplo");
+		Boton("BtnVideoEjemplo2", contenidoSplash, splash, "mostrarVideoEjemplo2");
 		GameObject panelAyuda = Nuevo("PanelAyuda", miembroSplash);
 		GameObject paginas = Nuevo("Paginas", panelAyuda, typeof(UIPanel), typeof(UIDraggablePanel), typeof(BoxCollider));
 		cPanelDragable dragable = paginas.AddComponent<cPanelDragable>();
@@ -138,11 +142,9 @@ public static class Escena
 		dragable.p3 = Nuevo("p3", panelAyuda);
 		dragable.p1.transform.localPosition = new Vector3(0, -800, 0);
 		dragable.p3.transform.localPosition = new Vector3(0, 800, 0);
-		// The help pages: what the app does, its tutorial videos and the two demo products.
+		// The help pages; the last one offers the two demo products too, which then return here.
 		Etiqueta("TextoAyuda1", paginas, "1/3 Take a photo of a product or a catalogue page");
-		Etiqueta("TextoAyuda2", paginas, "2/3 Watch how it works");
-		Boton("BtnVideoEjemplo", paginas, splash, "mostrarVideoEjemplo");
-		Boton("BtnVideoEjemplo2", paginas, splash, "mostrarVideoEjemplo2");
+		Etiqueta("TextoAyuda2", paginas, "2/3 See its pictures, videos, offers and map");
 		Etiqueta("TextoAyuda3", paginas, "3/3 Try it with an example product");
 		Boton("BtnEjemplo1", paginas, splash, "mostrarEjemplo1");
 		Boton("BtnEjemplo2", paginas, splash, "mostrarEjemplo2");

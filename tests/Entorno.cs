@@ -66,12 +66,11 @@ public static class Entorno
 		return UnityEngine.Object.FindObjectOfType(typeof(T)) as T;
 	}
 
-	/// <summary>A demo product through its button on the help pages, until the product screen is filled.</summary>
+	/// <summary>A demo product through its button, until the product screen is filled.</summary>
 	public static Producto2 Demo(string boton)
 	{
-		Producto2 p = Buscar<Producto2>();
-		if (!Buscar<Splash2>().PanelAyuda.activeInHierarchy) Teclear("click BtnAyuda");
 		Teclear("click " + boton);
+		Producto2 p = Buscar<Producto2>();
 		Hasta(() => p.refMainAPlicacion.modoPantalla == estadoPantalla.Producto && p.mapaCargado && p.ContenidoImagen.transform.childCount == p.numImagenes);
 		Reproductor.Frame();
 		return p;

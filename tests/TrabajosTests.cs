@@ -36,14 +36,14 @@ public class TrabajosTests
 		Entorno.Teclear("wait 0.05");
 		Assert.True(main.PanelFoto.activeSelf);
 		Assert.False(main.MiembroSplash.activeSelf);
-		Entorno.Teclear("click BtnVolver", "click BtnCatalogo");
+		Entorno.Teclear("click BtnVolver", "click BtnCatalogo", "click BtnVideoEjemplo", "click BtnVideoEjemplo2");
 		Assert.Equal(estadoPantalla.Splash, main.modoPantalla);
 		Assert.Contains("OpenURL: " + main.webServiceDatosUrl, Salida);
-
-		Entorno.Teclear("click BtnAyuda", "click BtnVideoEjemplo", "click BtnVideoEjemplo2");
-		Assert.True(splash.PanelAyuda.activeSelf && main.modoAyuda && !splash.ContenidoSplash.activeSelf);
 		Assert.Contains("PlayFullScreenMovie: videotuto_eng.mp4", Salida);
 		Assert.Contains("PlayFullScreenMovie: conocejalnevan_eng.mp4", Salida);
+
+		Entorno.Teclear("click BtnAyuda");
+		Assert.True(splash.PanelAyuda.activeSelf && main.modoAyuda && !splash.ContenidoSplash.activeSelf);
 		cPanelDragable paginas = Entorno.Buscar<cPanelDragable>();
 		Entorno.Teclear("drag Paginas 0 200");
 		Entorno.Hasta(() => !paginas.GetComponent<SpringPanel>().enabled);
@@ -66,6 +66,8 @@ public class TrabajosTests
 		Assert.Contains("EasyAnalytics.sendView(Horchata de Alboraya)", Salida);
 
 		Entorno.Teclear("key Escape");
+		Assert.Equal(estadoPantalla.Foto, p.refMainAPlicacion.modoPantalla);
+		Entorno.Teclear("click BtnVolver");
 		p = Entorno.Demo("BtnEjemplo2");
 		Assert.Equal("Paella valenciana", p.UILabeletiquetaNombre.text);
 		Assert.Equal(2, p.ContenidoImagen.transform.childCount);
@@ -116,11 +118,15 @@ public class TrabajosTests
 		Entorno.Teclear("click BtnPremio", "click btnTelefono");
 		Assert.Contains("OpenURL: tel://+34963000380", Salida);
 
+		Entorno.Teclear("click BtnAtras");
+		Assert.Equal(estadoPantalla.Foto, p.refMainAPlicacion.modoPantalla);
+		Assert.Equal(0, p.ContenidoImagen.transform.childCount + p.ContenidoMarkers.transform.childCount + p.ContenidoRespuestasEncuestas.transform.childCount);
 		// From the help pages, back leads to them again.
+		Entorno.Teclear("click BtnVolver", "click BtnAyuda");
+		p = Entorno.Demo("BtnEjemplo2");
 		Assert.False(p.refMainAPlicacion.MiembroSplash.activeSelf);
 		Entorno.Teclear("click BtnAtras");
 		Assert.Equal(estadoPantalla.Splash, p.refMainAPlicacion.modoPantalla);
-		Assert.Equal(0, p.ContenidoImagen.transform.childCount + p.ContenidoMarkers.transform.childCount + p.ContenidoRespuestasEncuestas.transform.childCount);
 		Assert.True(p.refMainAPlicacion.MiembroSplash.activeSelf && Entorno.Buscar<Splash2>().PanelAyuda.activeSelf);
 	}
 
@@ -150,7 +156,7 @@ public class TrabajosTests
 		Entorno.Hasta(() => Salida.Contains("PlayFullScreenMovie: file://" + fichero));
 		Assert.True(File.Exists(fichero));
 
-		Entorno.Teclear("click BtnAtras");
+		Entorno.Teclear("click BtnAtras", "click BtnVolver");
 		Entorno.Demo("BtnEjemplo2");
 		Entorno.Hasta(() => Salida.Contains("video358a.mp4 (Full, AspectFit)"));
 	}
@@ -242,7 +248,7 @@ public class TrabajosTests
 
 		// Already owned: the prize is only offered, and the offer can be dismissed.
 		File.WriteAllBytes(premio, new byte[] { 1 });
-		Entorno.Teclear("click BtnAtras");
+		Entorno.Teclear("click BtnAtras", "click BtnVolver");
 		p = Entorno.Demo("BtnEjemplo1");
 		Assert.True(p.PanelRegaloSigueIntentando.activeSelf);
 		Entorno.Teclear("click BtnSigueIntentando");
