@@ -14,7 +14,11 @@ public static class Entorno
 {
 	static Servidor.ServidorPruebas servidor;
 	public static string Respuestas;
-	public static StringWriter Salida;
+	static StringWriter texto;
+	static TextWriter escritor;
+
+	/// <summary>What the app and the server printed; the server writes from its own threads.</summary>
+	public static string Salida { get { lock (escritor) return texto.ToString(); } }
 
 	/// <summary>Builds the scene as the start does, with GPS at a place (or off) and a language.</summary>
 	public static void Escena(string lang = "en_US.UTF-8", bool gps = true)
@@ -32,8 +36,9 @@ public static class Entorno
 		Environment.SetEnvironmentVariable("LANG", lang);
 		string datos = Path.Combine(Path.GetTempPath(), "app-" + Guid.NewGuid().ToString("N"));
 		Environment.SetEnvironmentVariable("APP_DATOS", datos);
-		Salida = new StringWriter();
-		Console.SetOut(Salida);
+		texto = new StringWriter();
+		escritor = TextWriter.Synchronized(texto);
+		Console.SetOut(escritor);
 		global::Escena.Construir();
 		if (gps) Reproductor.Comando("gps 39.47 -0.37");
 		Reproductor.Frame();
@@ -55,7 +60,7 @@ public static class Entorno
 		DateTime fin = DateTime.Now.AddSeconds(segundos);
 		while (!condicion())
 		{
-			Assert.True(DateTime.Now < fin, "timed out; output:\n" + Salida);
+			if (DateTime.Now > fin) Assert.Fail("timed out; output:\n" + Salida);
 			Reproductor.Frame();
 			System.Threading.Thread.Sleep(5);
 		}

@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>One test a job, through the scene the start builds, the player's frames and typed commands.</summary>
 public class TrabajosTests
 {
-	static string Salida { get { return Entorno.Salida.ToString(); } }
+	static string Salida { get { return Entorno.Salida; } }
 
 	[Fact]
 	public void ArranqueYSplash_MuestraAvisosEnElIdiomaDelSistemaYCompruebaLaConexion()
