@@ -94,11 +94,6 @@ public class JPGEncoder {
 	private int bitCount;	// how many bits are in bitBuffer
 
 	public JPGEncoder(Color[] pixels, int width, int height, float quality) {
-		if (pixels == null) throw new ArgumentNullException("pixels");
-		if (width < 1 || height < 1 || width > 65535 || height > 65535)
-			throw new ArgumentException("JPGEncoder: invalid size " + width + "x" + height);
-		if (pixels.Length < width * height)
-			throw new ArgumentException("JPGEncoder: " + pixels.Length + " pixels for " + width + "x" + height);
 		this.pixels = pixels;
 		this.width = width;
 		this.height = height;

@@ -141,7 +141,6 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		public Material material;
-		public bool enabled = true;
 	}
 
 	public class MeshRenderer : Renderer { }
