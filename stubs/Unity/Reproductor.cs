@@ -178,7 +178,11 @@ namespace UnityEngine
 			while (!terminado)
 			{
 				string linea;
-				if (cola.TryTake(out linea)) Comando(linea);
+				if (cola.TryTake(out linea))
+				{
+					try { Comando(linea); }
+					catch (Exception e) { Console.WriteLine("(command not understood: " + linea + ": " + e.Message + ")"); }
+				}
 				else if (cola.IsCompleted) break;
 				Frame();
 				Thread.Sleep(10);
