@@ -50,8 +50,10 @@ namespace UnityEngine
 		public static Object FindObjectOfType(Type tipo)
 		{
 			foreach (GameObject go in GameObject.Activos())
-				foreach (Component c in go.componentes)
-					if (tipo.IsInstanceOfType(c)) return c;
+			{
+				Component c = go.GetComponent(tipo);
+				if (c != null) return c;
+			}
 			return null;
 		}
 
@@ -150,12 +152,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public T GetComponent<T>() where T : class
-		{
-			foreach (Component c in componentes)
-				if (c is T) return c as T;
-			return null;
-		}
+		public T GetComponent<T>() where T : class { return GetComponent(typeof(T)) as T; }
 
 		public Component GetComponent(Type tipo)
 		{
@@ -237,7 +234,7 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { return mGameObject; } internal set { mGameObject = value; } }
 		public Transform transform { get { return mGameObject.transform; } }
-		public Renderer renderer { get { return mGameObject.GetComponent<Renderer>(); } }
+		public Renderer renderer { get { return mGameObject.renderer; } }
 		public override string name { get { return mGameObject.name; } set { mGameObject.name = value; } }
 
 		public T GetComponent<T>() where T : class { return mGameObject.GetComponent<T>(); }
