@@ -8,6 +8,19 @@ public class TrabajosTests
 {
 	static string Salida { get { return Entorno.Salida; } }
 
+	/// <summary>Typed lines whose first comes a moment after the app has started.</summary>
+	class Tecleado : StringReader
+	{
+		bool primera = true;
+		public Tecleado(string lineas) : base(lineas) { }
+		public override string ReadLine()
+		{
+			if (primera) System.Threading.Thread.Sleep(300);
+			primera = false;
+			return base.ReadLine();
+		}
+	}
+
 	[Fact]
 	public void ArranqueYSplash_MuestraAvisosEnElIdiomaDelSistemaYCompruebaLaConexion()
 	{
@@ -23,6 +36,12 @@ public class TrabajosTests
 		MainAplicacion2 main = Entorno.Buscar<MainAplicacion2>();
 		Assert.True(main.MiembroSplash.activeSelf);
 		Assert.False(main.MiembroProducto.activeSelf);
+
+		// Location on before the app starts: the player takes that line before the first frame.
+		global::Escena.Construir();
+		Reproductor.Ejecutar(new Tecleado("gps 39.47 -0.37\nwait 0.1\nquit"));
+		Assert.Contains("Location Stating...", Salida);
+		Assert.False(Entorno.Buscar<Splash2>().ContenidoGPS.activeSelf);
 	}
 
 	[Fact]

@@ -175,6 +175,8 @@ namespace UnityEngine
 			});
 			lector.IsBackground = true;
 			lector.Start();
+			// What is typed before the app starts (a gps line, say) takes effect before its first frame.
+			SpinWait.SpinUntil(delegate () { return cola.Count > 0 || cola.IsCompleted; });
 			while (!terminado)
 			{
 				string linea;
