@@ -67,7 +67,7 @@ public class TrabajosTests
 		Entorno.Teclear("drag Paginas 0 200");
 		Entorno.Hasta(() => !paginas.GetComponent<SpringPanel>().enabled);
 		Assert.Equal(3, paginas.lastIndex);
-		Assert.Equal(paginas.p3.transform.localPosition.y, paginas.transform.localPosition.y);
+		Assert.Contains("Paginas at (0, 800)", Reproductor.Mostrar());
 		Entorno.Teclear("click BtnCerrarAyuda");
 		Assert.True(!splash.PanelAyuda.activeSelf && !main.modoAyuda && splash.ContenidoSplash.activeSelf);
 	}

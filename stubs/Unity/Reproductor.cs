@@ -278,6 +278,7 @@ namespace UnityEngine
 			sb.Append(new string(' ', nivel * 2)).Append(go.name);
 			foreach (Component c in go.componentes)
 			{
+				if (c is UIPanel) sb.Append(" at (").Append(go.transform.localPosition.x).Append(", ").Append(go.transform.localPosition.y).Append(')');
 				if (c is UILabel) sb.Append(" \"").Append(((UILabel)c).text.Replace("\n", "\\n")).Append('"');
 				Texture tex = c is UITexture ? ((UITexture)c).mainTexture : null;
 				if (tex) sb.Append(" [texture ").Append(tex.width).Append('x').Append(tex.height).Append(']');
