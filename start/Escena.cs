@@ -210,7 +210,7 @@ public static class Escena
 		producto.texImagenMapaNGUI = Textura("texImagenMapa", producto.ContenidoMapaCentral, true);
 		producto.ContenidoMarkers = Nuevo("ContenidoMarkers", contenidoMapa, typeof(UIGrid));
 		producto.ContenedorInfoPoi = Nuevo("ContenedorInfoPoi", contenidoMapa);
-		producto.etiquetaLugar = Etiqueta("etiquetaLugar", producto.ContenedorInfoPoi, string.Empty);
+		producto.etiquetaLugar = Etiqueta("etiquetaLugar", contenidoMapa, string.Empty);
 		producto.etiquetaPoi = Etiqueta("etiquetaPoi", producto.ContenedorInfoPoi, string.Empty);
 		producto.etiquetaDistancia = Etiqueta("etiquetaDistancia", producto.ContenedorInfoPoi, string.Empty);
 		Boton("BtnZoomIn", contenidoMapa, producto, "mapaZoomIn");
@@ -232,6 +232,16 @@ public static class Escena
 		producto.ContenidoRespuestasEncuestas = Nuevo("ContenidoRespuestasEncuestas", producto.ContenidoEncuentas);
 		producto.PanelBajo = Nuevo("PanelBajo", panelContenido, typeof(UISprite));
 		producto.laScrollBar = Con<UIScrollBar>("ScrollBar", panelContenido);
+		// As the scene file does, each tab's buttons activate its own sections and deactivate the others.
+		GameObject[] secciones = { producto.ContenidoInfo, imagenCentral, producto.ContenidoImagen, producto.ContenidoVideo, producto.ContenidoExtras, contenidoMapa, producto.ContenidoPremio, producto.ContenidoPremioCentral, producto.ContenidoEncuentas };
+		string[] pestanyaDeCada = { "info", "imagenes", "imagenes", "video", "extras", "geo", "premios", "premios", "encuesta" };
+		foreach (Transform pestanya in tabs.transform)
+			for (int i = 0; i < secciones.Length; i++)
+			{
+				UIButtonActivate activar = pestanya.gameObject.AddComponent<UIButtonActivate>();
+				activar.target = secciones[i];
+				activar.state = pestanyaDeCada[i] == pestanya.name;
+			}
 		producto.Spinner = Nuevo("Spinner", ui, typeof(UISprite));
 		producto.Spinner.SetActive(false);
 

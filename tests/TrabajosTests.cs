@@ -120,10 +120,13 @@ public class TrabajosTests
 		cInterfaz ui = p.refcInterfaz;
 		Assert.Equal(estadoProducto.Informacion, p.modoProducto);
 		string[] tabs = { "info", "imagenes", "video", "geo", "extras", "premios", "encuesta" };
+		Transform clip = ui.clip;
+		string[] secciones = { "ContenidoInfo", "ContenidoImagenCentral ContenidoImagen", "ContenidoVideo", "ContenidoMapa", "ContenidoExtras", "ContenidoPremio ContenidoPremioCentral", "ContenidoEncuestas" };
 		foreach (estadoProducto modo in new[] { estadoProducto.Videos, estadoProducto.Geo, estadoProducto.Imagenes, estadoProducto.Extras, estadoProducto.Encuesta, estadoProducto.Informacion })
 		{
 			Entorno.Teclear("click " + tabs[(int)modo]);
 			Assert.Equal(modo, p.modoProducto);
+			Assert.Equal(secciones[(int)modo], string.Join(" ", clip.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.name)));
 		}
 		Entorno.Teclear("wait 0.05");
 		Assert.Equal(150, ui.clip.localPosition.y);
@@ -170,7 +173,7 @@ public class TrabajosTests
 	{
 		Entorno.Escena();
 		Entorno.Demo("BtnEjemplo1");
-		Entorno.Teclear("click video", "click Image Button 4");
+		Entorno.Teclear("click video", "click Image Button 2");
 		string fichero = Path.Combine(Application.persistentDataPath, "video380b.mp4");
 		Entorno.Hasta(() => Salida.Contains("PlayFullScreenMovie: file://" + fichero));
 		Assert.True(File.Exists(fichero));
@@ -185,7 +188,7 @@ public class TrabajosTests
 	{
 		Entorno.Escena();
 		Entorno.Demo("BtnEjemplo2");
-		Entorno.Teclear("click extras", "click Image Button 5", "click Image Button 6");
+		Entorno.Teclear("click extras", "click Image Button 1", "click Image Button 2");
 		Assert.Contains("OpenURL: http://www.example.com/extra358", Salida);
 		Assert.Contains("OpenURL: http://visualsearch.vendor.example/sites/default/files/oferta358.txt", Salida);
 	}
@@ -199,7 +202,7 @@ public class TrabajosTests
 		Assert.Equal(569, p.texImagenMapaNGUI.mainTexture.width);
 		Assert.Equal(569, p.texImagenMapaNGUI.GetComponent<UIStretch>().initialSize.x);
 		Assert.Equal(39.47f, mapa.centerLocation.latitude, 3);
-		Entorno.Teclear("click BtnZoomIn");
+		Entorno.Teclear("click geo", "click BtnZoomIn");
 		Entorno.Hasta(() => p.mapaCargado);
 		Entorno.Teclear("click BtnTipoMapa");
 		Assert.Equal(16, mapa.zoom);
@@ -209,7 +212,7 @@ public class TrabajosTests
 		Assert.Equal(15, mapa.zoom);
 		Entorno.Hasta(() => p.mapaCargado);
 
-		Entorno.Teclear("click geo", "click Image Button 9");
+		Entorno.Teclear("click Image Button 3");
 		Assert.Equal(2, mapa.poiToCenter);
 		Assert.Equal("Alboraya", p.situacion);
 		Entorno.Hasta(() => p.mapaCargado);
@@ -231,9 +234,10 @@ public class TrabajosTests
 		Entorno.Escena();
 		Producto2 p = Entorno.Demo("BtnEjemplo2");
 		Entorno.Teclear("click geo", "click BtnGuiame");
-		Assert.Equal("Select a point on the map first", p.situacion);
+		Assert.Equal("Select a point on the map first", p.etiquetaLugar.text);
+		Assert.True(p.etiquetaLugar.gameObject.activeInHierarchy && !p.ContenedorInfoPoi.activeSelf);
 		Assert.False(p.refGeoLocation.poisCreados);
-		Entorno.Teclear("click Image Button 7", "click BtnGuiame", "wait 0.05");
+		Entorno.Teclear("click Image Button 1", "click BtnGuiame", "wait 0.05");
 		Assert.True(p.modoGeo && p.refMainAPlicacion.MiembroGeo.activeSelf);
 		toquePoi[] pois = p.refGeoLocation.contenedorPois.Cast<Transform>().Select(t => t.GetComponent<toquePoi>()).ToArray();
 		Assert.Equal(new[] { 0, 1, 2 }, pois.Select(t => t.IdPoi));
@@ -253,8 +257,12 @@ public class TrabajosTests
 		Producto2 p = Entorno.Demo("BtnEjemplo1");
 		string premio = Path.Combine(Application.persistentDataPath, "premio_2_premio380.png");
 		Entorno.Hasta(() => File.Exists(premio) && p.PanelRegalo.activeSelf);
+		// With none saved yet, the prize sections are hidden; a prize found later shows them again.
+		Entorno.Teclear("click BtnPremio");
+		Assert.False(p.ContenidoPremio.activeSelf || p.ContenidoPremioCentral.activeSelf);
 		Entorno.Teclear("click BtnRegaloEncontrado", "wait 0.2", "click premios");
 		Assert.Equal(estadoProducto.Premio, p.modoProducto);
+		Assert.True(p.ContenidoPremio.activeSelf && p.ContenidoPremioCentral.activeSelf);
 		Assert.True(p.btnPremio.activeSelf);
 		Assert.Equal("premio_2_premio380", p.UILabelPremioCentral.text);
 		Entorno.Teclear("click BtnCanjear");
@@ -282,9 +290,9 @@ public class TrabajosTests
 		Entorno.Teclear("click encuesta");
 		Transform preguntas = p.ContenidoRespuestasEncuestas.transform;
 		Assert.True(preguntas.GetChild(0).gameObject.activeSelf && !preguntas.GetChild(1).gameObject.activeSelf);
-		Entorno.Teclear("click Image Button 10", "wait 0.05");
+		Entorno.Teclear("click Image Button 1", "wait 0.05");
 		Assert.True(!preguntas.GetChild(0).gameObject.activeSelf && preguntas.GetChild(1).gameObject.activeSelf);
-		Entorno.Teclear("click Image Button 11");
+		Entorno.Teclear("click Image Button 2");
 		Assert.Equal(estadoProducto.Informacion, p.modoProducto);
 		Entorno.Hasta(() => File.Exists(Entorno.Respuestas) && File.ReadAllText(Entorno.Respuestas).Contains("IdImagen=358&Encuesta1=¿Has probado la paella?&Valor1=1&Encuesta2=¿Que prefieres?&Valor2=2"));
 	}

@@ -1,5 +1,5 @@
 // Stand-in for the UI toolkit (NGUI 2.x API): widgets, grid, panels, scroll bar, stretch, spring,
-// button messages, tools and localization, with the members the project calls. Nothing is drawn:
+// button messages and activations, tools and localization, with the members the project calls. Nothing is drawn:
 // the player's `show` command prints labels and textures.
 using System;
 using System.Collections.Generic;
@@ -126,6 +126,18 @@ public class UIButtonMessage : MonoBehaviour
 		if (string.IsNullOrEmpty(functionName)) return;
 		if (target == null) target = gameObject;
 		target.SendMessage(functionName, gameObject);
+	}
+}
+
+/// <summary>OnClick sets target active (state true) or inactive.</summary>
+public class UIButtonActivate : MonoBehaviour
+{
+	public GameObject target;
+	public bool state = true;
+
+	void OnClick()
+	{
+		if (target != null) target.SetActive(state);
 	}
 }
 
