@@ -1,6 +1,6 @@
 // Stand-in for the UI toolkit (NGUI 2.x API): widgets, grid, panels, scroll bar, stretch, spring,
-// button messages and activations, tools and localization, with the members the project calls. Nothing is drawn:
-// the player's `show` command prints labels and textures.
+// button messages and activations, tools and localization, with the members the project calls.
+// Nothing is drawn: the player's `show` command prints labels and textures.
 using System;
 using System.Collections.Generic;
 using System.IO;
