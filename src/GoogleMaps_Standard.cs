@@ -9,6 +9,7 @@ public class GoogleMapLocation {
 	public float longitude;
 }
 
+[System.Serializable]
 public class GoogleMapMarker {
 	public enum GoogleMapMarkerSize {Tiny, Small, Mid};
 	public GoogleMapMarkerSize size;
@@ -65,8 +66,10 @@ public class GoogleMap2 : MonoBehaviour {
 		centerLocation.latitude = 39.46f;
 		centerLocation.longitude = -0.37f;
 		//Obtenemos las coordenadas de GPS.
-		centerLocation.latitude = Input.location.lastData.latitude;
-		centerLocation.longitude = Input.location.lastData.longitude;
+		if (Input.location.status == LocationServiceStatus.Running) {
+			centerLocation.latitude = Input.location.lastData.latitude;
+			centerLocation.longitude = Input.location.lastData.longitude;
+		}
 		//Cargamos y operamos los parámetros del propio mapa
 		StartCoroutine(_Refresh());
 
@@ -238,6 +241,7 @@ public class GoogleMap2 : MonoBehaviour {
 		if(req.error != null) {
 			//Mostramos información en caso de error.
 			Debug.Log (req.error);
+			refProducto.Spinner.SetActive (false);
 		}
 		else {
 			while(!req.isDone) {

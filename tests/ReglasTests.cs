@@ -253,16 +253,20 @@ public class ReglasTests : IDisposable
 	[InlineData(0.25f, 0.5f, false, "39.75,-1")]
 	[InlineData(0f, 0f, true, "40.25,-3.75")]
 	[InlineData(0.25f, 0.5f, true, "40.5,-4.25")]
-	public void Mapa_CentroDelGpsMovidoPorElScrollOEnElPuntoElegidoConCaminoYDistancia(float sx, float sy, bool punto, string centro)
+	[InlineData(0f, 0f, false, "39.46,-0.37", false)]
+	public void Mapa_CentroDelGpsMovidoPorElScrollOEnElPuntoElegidoConCaminoYDistancia(float sx, float sy, bool punto, string centro, bool gps = true)
 	{
 		Entorno.Escena();
-		Entorno.Teclear("gps 39.5 -0.5");
+		// With location off the map keeps its default centre.
+		Entorno.Teclear(gps ? "gps 39.5 -0.5" : "gps off");
 		GoogleMap2 mapa = Entorno.Buscar<GoogleMap2>();
 		GoogleMapMarker m = new GoogleMapMarker { color = GoogleMapColor.red, label = "0", locations = new[] { new GoogleMapLocation { address = "", latitude = 40.25f, longitude = -3.75f } } };
 		mapa.markers = new[] { m };
 		mapa.poiToCenter = punto ? 0 : -1;
 		mapa.refProducto.scrollMap = new Vector2(sx, sy);
 		string consulta = Peticion(mapa.cargarMapa);
+		// The listener closes without an answer: the failed request hides the spinner.
+		Entorno.Hasta(() => !mapa.refProducto.Spinner.activeSelf);
 		Assert.StartsWith("GET http://maps.googleapis.com/maps/api/staticmap?center=" + centro + "&zoom=15&", consulta);
 		if (punto)
 		{
