@@ -305,6 +305,7 @@ public class Producto2 : MonoBehaviour
                                             {
                                                 ContenidoRespuestasEncuestas.transform.GetChild(currentPregunta).gameObject.SetActive(false);
                                                 strPregutaEncuesta = ContenidoRespuestasEncuestas.transform.GetChild(currentPregunta).FindChild("Etiqueta").GetComponent<UILabel>().text;
+                                                if( currentPregunta == 0 ) strRespuestasEncuesta = string.Empty;
                                                 currentPregunta++;
                                                 strRespuestasEncuesta += "&Encuesta" + currentPregunta + "=" + strPregutaEncuesta + "&Valor"+ currentPregunta + "=" + (currentRespuesta+1);
                                                 
@@ -559,27 +560,27 @@ public class Producto2 : MonoBehaviour
 		/// Latitude in degrees to a Mercator pixel row at zoom 21; 0° maps to 268435456 and rows
 		/// grow southward.
 		/// </summary>
-		private float LatToY(float lat)
+		private double LatToY(float lat)
 		{
-			return Mathf.Round(GOOGLEOFFSET - GOOGLEOFFSET_RADIUS * Mathf.Log((1f + Mathf.Sin(lat * MATHPI_180)) / (1f - Mathf.Sin(lat * MATHPI_180))) / 2f);
+			return System.Math.Round(GOOGLEOFFSET - GOOGLEOFFSET_RADIUS * System.Math.Log((1f + Mathf.Sin(lat * MATHPI_180)) / (1f - Mathf.Sin(lat * MATHPI_180))) / 2f);
 		}
 		
 		/// <summary>
 		/// Longitude to a pixel column at zoom 21; 0° maps to 268435456 and 180° to 536870912.
 		/// </summary>
-		private float LonToX(float lon)
+		private double LonToX(float lon)
 		{
-			return Mathf.Round(GOOGLEOFFSET + preLonToX1 * lon);
+			return System.Math.Round((double)GOOGLEOFFSET + preLonToX1 * lon);
 		}
 
-		private float XToLon(float x)
+		private float XToLon(double x)
 		{
-			return (Mathf.Round(x) - GOOGLEOFFSET) / GOOGLEOFFSET_RADIUS * 180f / 3.14159265f;
+			return (float)((System.Math.Round(x) - GOOGLEOFFSET) / GOOGLEOFFSET_RADIUS * 180f / 3.14159265f);
 		}
 
-		private float YToLat(float y)
+		private float YToLat(double y)
 		{
-			return (1.57079637f - 2f * Mathf.Atan(Mathf.Exp((Mathf.Round(y) - GOOGLEOFFSET) / GOOGLEOFFSET_RADIUS))) * 180f / 3.14159265f;
+			return (float)((1.57079637f - 2f * System.Math.Atan(System.Math.Exp((System.Math.Round(y) - GOOGLEOFFSET) / GOOGLEOFFSET_RADIUS))) * 180f / 3.14159265f);
 		}
 		
 		/// <summary>

@@ -307,6 +307,7 @@ public class ReglasTests : IDisposable
 	[InlineData(64, -320, 21)]
 	[InlineData(10, 20, 15)]
 	[InlineData(-4, 8, 18)]
+	[InlineData(1, 1, 17)]
 	public void Pixeles_UnPixelAZoom21Son360Entre2A29GradosIdaYVueltaYElDedoMueveScrollMap(int dx, int dy, int zoom)
 	{
 		Entorno.Escena();

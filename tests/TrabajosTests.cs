@@ -295,6 +295,11 @@ public class TrabajosTests
 		Entorno.Teclear("click Image Button 2");
 		Assert.Equal(estadoProducto.Informacion, p.modoProducto);
 		Entorno.Hasta(() => File.Exists(Entorno.Respuestas) && File.ReadAllText(Entorno.Respuestas).Contains("IdImagen=358&Encuesta1=¿Has probado la paella?&Valor1=1&Encuesta2=¿Que prefieres?&Valor2=2"));
+		// A second survey sends only its own answers.
+		Entorno.Teclear("click BtnAtras", "click BtnVolver");
+		Entorno.Demo("BtnEjemplo2");
+		Entorno.Teclear("click encuesta", "click Image Button 2", "wait 0.05", "click Image Button 1");
+		Entorno.Hasta(() => File.ReadAllLines(Entorno.Respuestas).Last() == "IdImagen=358&Encuesta1=¿Has probado la paella?&Valor1=2&Encuesta2=¿Que prefieres?&Valor2=1");
 	}
 
 	[Fact]
