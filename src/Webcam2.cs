@@ -654,29 +654,36 @@ public class Webcam2 : MonoBehaviour {
 
                     }
 
-                    IDictionary dictnumveces = (IDictionary)dict["field_ficha_num_veces"];
-                    IList lnumveces = (IList)dictnumveces["und"];
-
-                    foreach (IDictionary dn in lnumveces)
+                    // The visit and hit counts keep 0 when their fields are empty.
+                    if (dict["field_ficha_num_veces"].ToString().Contains("Dictionary"))
                     {
-                        var str_numveces = dn["value"].ToString();
-                        numveces = int.Parse(str_numveces);
+                        IDictionary dictnumveces = (IDictionary)dict["field_ficha_num_veces"];
+                        IList lnumveces = (IList)dictnumveces["und"];
 
+                        foreach (IDictionary dn in lnumveces)
+                        {
+                            var str_numveces = dn["value"].ToString();
+                            numveces = int.Parse(str_numveces);
+
+                        }
                     }
-                    IDictionary dictnumhits = (IDictionary)dict["field_ficha_hits"];
-                    IList lnumhits = (IList)dictnumhits["und"];
-
-                    foreach (IDictionary dn in lnumhits)
+                    if (dict["field_ficha_hits"].ToString().Contains("Dictionary"))
                     {
-                        var str_hits = dn["value"].ToString();
-                        hits = int.Parse(str_hits);
+                        IDictionary dictnumhits = (IDictionary)dict["field_ficha_hits"];
+                        IList lnumhits = (IList)dictnumhits["und"];
 
+                        foreach (IDictionary dn in lnumhits)
+                        {
+                            var str_hits = dn["value"].ToString();
+                            hits = int.Parse(str_hits);
+
+                        }
                     }
 
                     // A prize is offered on every numveces-th visit, up to numpremios prizes. With
                     // numpremios 3 and numveces 5, hits of 0, 5, 10 and 15 qualify, while 7 and 20
                     // do not.
-                    if ((hits <= (numpremios*numveces)) && (hits % numveces ==0)) 
+                    if (numveces > 0 && (hits <= (numpremios*numveces)) && (hits % numveces ==0)) 
                     {
                         if (dict["field_ficha_premio"].ToString().Contains("Dictionary"))
                         {
@@ -1055,7 +1062,7 @@ public class Webcam2 : MonoBehaviour {
                     }
 
                     //Comprobamos que se cumpla el número de premios para otorgar uno.
-                    if ((hits <= (numpremios * numveces)) && (hits % numveces == 0))
+                    if (numveces > 0 && (hits <= (numpremios * numveces)) && (hits % numveces == 0))
                     {
                         if (_doc.SelectSingleNode("result/field_ficha_premio/und/item") != null)
                         {
@@ -1285,9 +1292,11 @@ public class Webcam2 : MonoBehaviour {
             
             // The scaled copy is what gets displayed. The original size is kept below only for the
             // aspect ratio.
-            Texture2D newTexture = ScaleTexture(www.texture, 512, 512);
-            float newTextureWidth = www.texture.width;
-            float newTextureHeight = www.texture.height;
+            Texture2D texturaDescargada = www.texture;
+            Texture2D newTexture = ScaleTexture(texturaDescargada, 512, 512);
+            float newTextureWidth = texturaDescargada.width;
+            float newTextureHeight = texturaDescargada.height;
+            Destroy(texturaDescargada);
 
             
             
@@ -1371,17 +1380,18 @@ public class Webcam2 : MonoBehaviour {
         }
         else
         {
-            wwwGUIContent.image = www.texture;
+            Texture2D texturaPremio = www.texture;
+            wwwGUIContent.image = texturaPremio;
 
 
             if (indice == 0)
             {
-                refProducto.texPremioCentralNGUI.mainTexture = www.texture;
+                refProducto.texPremioCentralNGUI.mainTexture = texturaPremio;
                 refProducto.UILabelPremioCentral.text = wwwGUIContent.tooltip;
             }
 
             GameObject premios = (GameObject)Instantiate(Resources.Load("imagenPrefab"));
-            premios.GetComponent<cItem>().valores(refProducto, www.texture, wwwGUIContent.tooltip, string.Empty, indice);
+            premios.GetComponent<cItem>().valores(refProducto, texturaPremio, wwwGUIContent.tooltip, string.Empty, indice);
             premios.transform.parent = refProducto.ContenidoPremio.transform;
             premios.transform.localScale = new Vector3(1, 1, 1);
 
@@ -1389,15 +1399,15 @@ public class Webcam2 : MonoBehaviour {
             float w = 100f;
 
             //Escalo las imagenes en la galeria de imagenes, en proporcion pero con mayor peso el ancho.
-            if (www.texture.width > www.texture.height)
+            if (texturaPremio.width > texturaPremio.height)
             {
                 // The casts keep the ratio fractional. Without them, integer division would give 1
                 // for a 300x200 image instead of 1.5.
-                w = ((float)www.texture.width / (float)www.texture.height) * 100;
+                w = ((float)texturaPremio.width / (float)texturaPremio.height) * 100;
             }
             else
             {
-                h = ((float)www.texture.height / (float)www.texture.width) * 100;
+                h = ((float)texturaPremio.height / (float)texturaPremio.width) * 100;
             }
             premios.transform.Find("Imagen").GetComponent<UITexture>().height = (int)h;
             premios.transform.Find("Imagen").GetComponent<UITexture>().width = (int)w;
@@ -1441,7 +1451,7 @@ public class Webcam2 : MonoBehaviour {
             }
 
             //Guarda el fichero si consigue descargarlo completamente
-            if (www.isDone) File.WriteAllBytes(pathFichero, www.bytes);
+            if (www.isDone && www.error == null) File.WriteAllBytes(pathFichero, www.bytes);
         
     }
 

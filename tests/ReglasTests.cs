@@ -103,14 +103,18 @@ public class ReglasTests : IDisposable
 	[InlineData(false, 7, false, null)]
 	[InlineData(true, 20, false, null)]
 	[InlineData(true, 5, true, null)]
-	public void Premio_SeDescargaCadaNumVecesHastaNumPremiosYSoloSiNoSeTiene(bool xml, int hits, bool yaTiene, string esperado)
+	[InlineData(true, 0, false, null, null)]
+	[InlineData(false, 0, false, null, null)]
+	[InlineData(false, -1, false, "premio_0_regalo.png")]
+	public void Premio_SeDescargaCadaNumVecesHastaNumPremiosYSoloSiNoSeTiene(bool xml, int hits, bool yaTiene, string esperado, string veces = "5")
 	{
 		Entorno.Escena();
 		string sitio = Temporal();
 		File.WriteAllText(Path.Combine(sitio, "sites", "default", "files", "srv.png"), "del servidor");
 		if (yaTiene) File.WriteAllText(Path.Combine(Application.persistentDataPath, "premio_1_srv.png"), "antiguo");
 		string[] antes = Premios();
-		Producto2 p = Cargar(sitio, xml, V("num_premios", "3"), V("num_veces", "5"), V("hits", hits.ToString()),
+		// Without a visit count no prize is given, and the record still shows; hits -1: no hits field, counted as 0.
+		Producto2 p = Cargar(sitio, xml, V("num_premios", "3"), veces == null ? V("num_veces") : V("num_veces", veces), hits < 0 ? V("hits") : V("hits", hits.ToString()),
 			C("premio", I("filename", "regalo.png", "uri", "public://srv.png")));
 		if (esperado != null) Entorno.Hasta(() => File.Exists(Path.Combine(Application.persistentDataPath, esperado)));
 		Entorno.Teclear("wait 0.1");
@@ -494,12 +498,14 @@ public class ReglasTests : IDisposable
 	[InlineData("premio_1_ok.png", true)]
 	[InlineData("../premio_fuera.png", false)]
 	[InlineData("a/../../premio_fuera.png", false)]
-	public void GuardarPremio_RechazaNombresQueSalenDeLaCarpeta(string nombre, bool guardado)
+	[InlineData("premio_1_falta.png", false, false)]
+	public void GuardarPremio_RechazaNombresQueSalenDeLaCarpeta(string nombre, bool guardado, bool existe = true)
 	{
 		Entorno.Escena();
 		Webcam2 w = Entorno.Buscar<Webcam2>();
 		string origen = Path.Combine(Temporal(), "origen.png"), destino = Path.GetFullPath(Path.Combine(Application.persistentDataPath, nombre));
-		File.WriteAllText(origen, "premio");
+		// A failed download saves nothing.
+		if (existe) File.WriteAllText(origen, "premio");
 		try
 		{
 			w.StartCoroutine((IEnumerator)typeof(Webcam2).GetMethod("guardarImagen", Privado).Invoke(w, new object[] { "file://" + origen, nombre }));
