@@ -4,7 +4,7 @@ using System.Collections.Generic;
 public class change : MonoBehaviour {
 
 	public List<Material> mat;
-	private int index;
+	private int index = -1;
 	
 	void Start () {
 		// The starting material joins the cycle after the listed ones.

@@ -357,6 +357,8 @@ public class TrabajosTests
 		Texture tex = r.material.mainTexture;
 		Material primero = r.material;
 		Entorno.Teclear("gui Cambio");
+		Assert.Equal("Unlit/Texture", r.material.shader.name);
+		Entorno.Teclear("gui Cambio");
 		Assert.Equal("Transparent/Diffuse", r.material.shader.name);
 		Entorno.Teclear("gui Cambio");
 		Assert.Same(primero, r.material);
