@@ -272,6 +272,7 @@ public class Webcam2 : MonoBehaviour {
             UILabeltextoBarra.text = Localization.Localize("strtextoBarraErrDatos");
             estadoBuscadoInfo = false;
             estadoBuscadoImagen = false;
+            refProducto.Spinner.SetActive(false);
             yield break;
         }
         else
@@ -365,6 +366,7 @@ public class Webcam2 : MonoBehaviour {
             UILabeltextoBarra.text = Localization.Localize("strtextoBarraErrDatos");
             estadoBuscadoInfo = false;
             estadoBuscadoImagen = false;
+            refProducto.Spinner.SetActive(false);
             yield break;
         }
         else

@@ -93,6 +93,13 @@ public class TrabajosTests
 		Assert.Equal(3, p.refGoogleMap.markers.Length);
 		Assert.Equal(39.333f, p.refGoogleMap.markers[1].locations[0].latitude, 3);
 		Assert.Equal("+34963000358", p.telefono);
+
+		// A record that can't be read: the error is shown and the demo's spinner hidden.
+		Entorno.Teclear("click BtnAtras", "click BtnVolver");
+		p.refMainAPlicacion.webServiceDatosUrl = "file:///no-existe/";
+		Entorno.Teclear("click BtnEjemplo1");
+		Entorno.Hasta(() => !p.Spinner.activeSelf);
+		Assert.Equal(Localization.Localize("strtextoBarraErrDatos"), p.refWebcam.UILabeltextoBarra.text);
 	}
 
 	[Fact]
