@@ -36,8 +36,8 @@ public class Producto2 : MonoBehaviour
 	/// projection used by the tile maps.
 	/// </summary>
 	private static float GOOGLEOFFSET = 268435456f;
-	private static float GOOGLEOFFSET_RADIUS = GOOGLEOFFSET / 3.14159274f;
-	private static float MATHPI_180 = 0.0174532924f;
+	private static float GOOGLEOFFSET_RADIUS = GOOGLEOFFSET / Mathf.PI;
+	private static float MATHPI_180 = Mathf.Deg2Rad;
 	private static float preLonToX1 = GOOGLEOFFSET_RADIUS * MATHPI_180;
 	
 	// Tipo del producto (num Tipo)
@@ -76,7 +76,7 @@ public class Producto2 : MonoBehaviour
 	public GUIContent[] encuestaArray;
 	public int currentPregunta;
 	public int currentRespuesta = -1;
-	private UnityEngine.GUIContent[] botonesArray;
+	private GUIContent[] botonesArray;
 	
 	// básicos
 	public Vector2 scrollPosition = Vector2.zero;
@@ -197,7 +197,7 @@ public class Producto2 : MonoBehaviour
                                                 muestraInfo = false;
                                                 btnInfo.SendMessage("OnClick");
                                                 refcInterfaz.recalcular = true;
-                                                NGUITools.AddWidgetCollider(DescripcionInfo.transform.gameObject);
+                                                NGUITools.AddWidgetCollider(DescripcionInfo.gameObject);
                                             }
                                             // Controlar boton de la oferta
                                             if( hayOferta ) btnOferta.SetActive(true);
@@ -488,8 +488,7 @@ public class Producto2 : MonoBehaviour
 		premioArray = new GUIContent[0];
 		numPremios = 0;
 		
-		UIGrid oGrid = ContenidoGridBotones.transform.GetComponent<UIGrid>();
-		oGrid.repositionNow = true;
+		ContenidoGridBotones.GetComponent<UIGrid>().repositionNow = true;
 		
 		// Old prize buttons are destroyed before HayPremiosAcumulados rebuilds the list, avoiding
 		// duplicates.

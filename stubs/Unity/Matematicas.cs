@@ -76,6 +76,7 @@ namespace UnityEngine
 
 	public static class Mathf
 	{
+		public const float PI = (float)Math.PI;
 		public const float Deg2Rad = (float)(Math.PI / 180);
 		public static float Round(float f) { return (float)Math.Round(f); }
 		public static float Floor(float f) { return (float)Math.Floor(f); }
