@@ -327,18 +327,18 @@ public class Webcam2 : MonoBehaviour {
             }
 
             // The size is only a placeholder. LoadImage resizes the texture to the decoded image.
-            Texture2D kk = new Texture2D(10, 10);
-            kk.LoadImage(data);
+            Texture2D texturaImagen = new Texture2D(10, 10);
+            texturaImagen.LoadImage(data);
             // The stretch base size follows the real image size, so the downloaded picture keeps
             // its proportions.
-            refProducto.texDescargadaNGUI.gameObject.GetComponent<UIStretch>().initialSize = new Vector2(kk.width, kk.height);
-            refProducto.texDescargadaNGUI.mainTexture = kk;
+            refProducto.texDescargadaNGUI.gameObject.GetComponent<UIStretch>().initialSize = new Vector2(texturaImagen.width, texturaImagen.height);
+            refProducto.texDescargadaNGUI.mainTexture = texturaImagen;
             StartCoroutine(metodoObtenerDatosFicha(idFicha));
 
             data = null;
             refProducto.texDescargada = null;
             Response = null;
-            kk = null;
+            texturaImagen = null;
         }
 
         www = null;
@@ -412,7 +412,7 @@ public class Webcam2 : MonoBehaviour {
                         var descricionimagen = img["title"].ToString();
                         var uri = img["uri"].ToString();
                         var urisplit = uri.Split('/');
-                        var nombreimagen = urisplit[urisplit.Length - 1].ToString();
+                        var nombreimagen = urisplit[urisplit.Length - 1];
                         // The tooltip holds the caption, which later becomes the central image
                         // label.
                         GUIContent ImagenContent = new GUIContent(nombreimagen,null, descricionimagen);
@@ -435,7 +435,7 @@ public class Webcam2 : MonoBehaviour {
                         var descricionvideo = vid["description"].ToString();
                         var uri = vid["uri"].ToString();
                         var urisplit = uri.Split('/');
-                        var nombrevideo = refMainAPlicacion.webServiceDatosUrl + "sites/default/files/" + urisplit[urisplit.Length - 1].ToString();
+                        var nombrevideo = refMainAPlicacion.webServiceDatosUrl + "sites/default/files/" + urisplit[urisplit.Length - 1];
 
                         // Each entry keeps the caption as text, the shared video icon as the
                         // image, and the full file URL as the tooltip.
@@ -600,16 +600,16 @@ public class Webcam2 : MonoBehaviour {
 
                         var uri = oferta["uri"].ToString();
                         var urisplit = uri.Split('/');
-                        var nombrefichero = urisplit[urisplit.Length - 1].ToString();
+                        var nombrefichero = urisplit[urisplit.Length - 1];
                         var descricionoferta = oferta["description"].ToString();
 
                         var descr = refMainAPlicacion.webServiceDatosUrl + "sites/default/files/" + nombrefichero;
                         refProducto.extraArray[indiceOfertas] = new GUIContent(descricionoferta, null, descr);
 
-                        GameObject marker = (GameObject)Instantiate(Resources.Load("ofertaPrefab"));
-                        marker.GetComponent<cItem>().valores(refProducto, null, descricionoferta, string.Empty, indiceOfertas);
-                        marker.transform.parent = refProducto.ContenidoExtras.transform;
-                        marker.transform.localScale = new Vector3(1, 1, 1);
+                        GameObject itemOferta = (GameObject)Instantiate(Resources.Load("ofertaPrefab"));
+                        itemOferta.GetComponent<cItem>().valores(refProducto, null, descricionoferta, string.Empty, indiceOfertas);
+                        itemOferta.transform.parent = refProducto.ContenidoExtras.transform;
+                        itemOferta.transform.localScale = new Vector3(1, 1, 1);
                         indiceOfertas++;
                         indiceProductosEnOferta++;
 
@@ -696,7 +696,7 @@ public class Webcam2 : MonoBehaviour {
                             {
                                 var uri = tp["uri"].ToString();
                                 var urisplit = uri.Split('/');
-                                var nombrefichero = urisplit[urisplit.Length - 1].ToString();
+                                var nombrefichero = urisplit[urisplit.Length - 1];
                                 // The owned check matches the server file name anywhere inside a
                                 // saved name. A prize already on disk is therefore never
                                 // downloaded again, even under a different prize number.
@@ -754,9 +754,8 @@ public class Webcam2 : MonoBehaviour {
                             // The index in the name lets each question object be found later by
                             // survey number.
                             LabelPreguntaEncuesta.name = "ContenidoRespuestas" + indiceExcuestasArray;
-                            Transform GO;
-                            GO= LabelPreguntaEncuesta.transform.FindChild("Etiqueta");
-                            GO.GetComponent<UILabel>().text = strPregutaEncuesta;
+                            Transform etiqueta = LabelPreguntaEncuesta.transform.FindChild("Etiqueta");
+                            etiqueta.GetComponent<UILabel>().text = strPregutaEncuesta;
 
 
 
@@ -854,7 +853,7 @@ public class Webcam2 : MonoBehaviour {
                         var descricionimagen = elem.SelectSingleNode("title").InnerText;
                         var uri = elem.SelectSingleNode("uri").InnerText;
                         var urisplit = uri.Split('/');
-                        var nombreimagen = urisplit[urisplit.Length - 1].ToString();
+                        var nombreimagen = urisplit[urisplit.Length - 1];
                         
 
                         GUIContent ImagenContent = new GUIContent(nombreimagen, null, descricionimagen);
@@ -878,7 +877,7 @@ public class Webcam2 : MonoBehaviour {
                         var descricionvideo = elem.SelectSingleNode("description").InnerText;
                         var uri = elem.SelectSingleNode("uri").InnerText;
                         var urisplit = uri.Split('/');
-                        var nombrefichero = urisplit[urisplit.Length - 1].ToString();
+                        var nombrefichero = urisplit[urisplit.Length - 1];
                         var nombrevideo = refMainAPlicacion.webServiceDatosUrl + "sites/default/files/" + nombrefichero;
 
                         refProducto.videoArray[indicevideoArray] = new GUIContent(descricionvideo, refProducto.texVideos, nombrevideo);
@@ -1007,16 +1006,16 @@ public class Webcam2 : MonoBehaviour {
 
                         var uri = elem.SelectSingleNode("uri").InnerText;
                         var urisplit = uri.Split('/');
-                        var nombrefichero = urisplit[urisplit.Length - 1].ToString();
+                        var nombrefichero = urisplit[urisplit.Length - 1];
                         var descricionoferta = elem.SelectSingleNode("description").InnerText;
 
                         var descr = refMainAPlicacion.webServiceDatosUrl + "sites/default/files/" + nombrefichero;
                         refProducto.extraArray[indiceOfertas] = new GUIContent(descricionoferta, null, descr);
 
-                        GameObject marker = (GameObject)Instantiate(Resources.Load("ofertaPrefab"));
-                        marker.GetComponent<cItem>().valores(refProducto, null, descricionoferta, string.Empty, indiceOfertas);
-                        marker.transform.parent = refProducto.ContenidoExtras.transform;
-                        marker.transform.localScale = new Vector3(1, 1, 1);
+                        GameObject itemOferta = (GameObject)Instantiate(Resources.Load("ofertaPrefab"));
+                        itemOferta.GetComponent<cItem>().valores(refProducto, null, descricionoferta, string.Empty, indiceOfertas);
+                        itemOferta.transform.parent = refProducto.ContenidoExtras.transform;
+                        itemOferta.transform.localScale = new Vector3(1, 1, 1);
                         indiceOfertas++;
                         indiceProductosEnOferta++;
 
@@ -1072,7 +1071,7 @@ public class Webcam2 : MonoBehaviour {
                             {
                                 var uri = elem.SelectSingleNode("uri").InnerText;
                                 var urisplit = uri.Split('/');
-                                var nombrefichero = urisplit[urisplit.Length - 1].ToString();
+                                var nombrefichero = urisplit[urisplit.Length - 1];
                                 if (HaConseguidoEstePremio(nombrefichero) == false)
                                 {
                                     //Solo descargamos el premio si no lo posee todavia.
@@ -1114,9 +1113,8 @@ public class Webcam2 : MonoBehaviour {
 
                         GameObject LabelPreguntaEncuesta = (GameObject)Instantiate(Resources.Load("aLabelPreguntaEncuestaPrebab"));
                             LabelPreguntaEncuesta.name = "ContenidoRespuestas" + indiceExcuestasArray;
-                            Transform GO;
-                            GO = LabelPreguntaEncuesta.transform.FindChild("Etiqueta");
-                            GO.GetComponent<UILabel>().text = strPregutaEncuesta;
+                            Transform etiqueta = LabelPreguntaEncuesta.transform.FindChild("Etiqueta");
+                            etiqueta.GetComponent<UILabel>().text = strPregutaEncuesta;
 
 
 
@@ -1176,10 +1174,9 @@ public class Webcam2 : MonoBehaviour {
             refProducto.planoDeCamara.renderer.material.shader = Shader.Find("Unlit/Transparent");
             refProducto.UILabeletiquetaNombre.text = nombreProducto;
             refProducto.DescripcionInfo.text = descripcionProducto;
-            UIGrid GridContenidoImagenes = refProducto.ContenidoImagen.transform.GetComponent<UIGrid>();
             // The grids are repositioned after all their children have been added. Images still
             // arriving later attach to the same grid.
-            GridContenidoImagenes.repositionNow = true;
+            refProducto.ContenidoImagen.GetComponent<UIGrid>().repositionNow = true;
             // Clearing the info flag ends the search state that Update uses to show the reticle.
             estadoBuscadoInfo = false;
             // Switching the mode here leaves the photo state, so Update stops touching the camera
@@ -1199,17 +1196,13 @@ public class Webcam2 : MonoBehaviour {
             Response = null;
             www = null;
 
-            UIGrid GridContenidoContenidoExtras = refProducto.ContenidoExtras.transform.GetComponent<UIGrid>();
-            GridContenidoContenidoExtras.repositionNow = true;
+            refProducto.ContenidoExtras.GetComponent<UIGrid>().repositionNow = true;
 
-            UIGrid GridContenidoVideo = refProducto.ContenidoVideo.transform.GetComponent<UIGrid>();
-            GridContenidoVideo.repositionNow = true;
+            refProducto.ContenidoVideo.GetComponent<UIGrid>().repositionNow = true;
 
-            UIGrid GriContenidoMarkers = refProducto.ContenidoMarkers.transform.GetComponent<UIGrid>();
-            GriContenidoMarkers.repositionNow = true;
+            refProducto.ContenidoMarkers.GetComponent<UIGrid>().repositionNow = true;
 
-            UIGrid GridConetenidoBotones = refProducto.ContenidoGridBotones.transform.GetComponent<UIGrid>();
-            GridConetenidoBotones.repositionNow = true;
+            refProducto.ContenidoGridBotones.GetComponent<UIGrid>().repositionNow = true;
 
 
             //Enviar analitics.
@@ -1467,7 +1460,6 @@ public class Webcam2 : MonoBehaviour {
         int indicePremioArray = 0;
         int numPremiosEncontrados = 0;
 
-        directoryPath = string.Empty + directoryPath;
         try
         {
             // The first pass counts matches so the prize array can be sized. The second pass fills
@@ -1543,10 +1535,7 @@ public class Webcam2 : MonoBehaviour {
     public bool HaConseguidoEstePremio(string nombrePremio)
     {
         string directoryPath = Application.persistentDataPath;
-        int indicePremioArray = 0;
-        int numPremiosEncontrados = 0;
 
-        directoryPath = string.Empty + directoryPath;
         try
         {
             List<string> fileNames = new List<string>(Directory.GetFiles(directoryPath));
@@ -1602,7 +1591,7 @@ public class Webcam2 : MonoBehaviour {
             // Samples row by row. A pixel index px maps to column px % targetWidth and row
             // floor(px / targetWidth). With a width of 512, px = 1030 gives column 6 and row 2,
             // sampled at u = 6/512 and v = 2/512.
-            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * ((float)Mathf.Floor(px / targetWidth)));
+            rpixels[px] = source.GetPixelBilinear(incX * ((float)px % targetWidth), incY * Mathf.Floor(px / targetWidth));
         }
         result.SetPixels(rpixels, 0);
         result.Apply();
