@@ -68,9 +68,6 @@ public class cInterfaz : MonoBehaviour {
 			// cItem.resize reads it.
 			if(panel != null){
 				UISprite sprite = panel.GetComponent<UISprite>();
-				UIPanel lPanel = clip.GetComponent<UIPanel>();
-				Vector4 miVector = lPanel.clipRange;
-				miVector.z= sprite.localSize.x;
 				tamanyoContendor = sprite.localSize.x;
 			}
 	}

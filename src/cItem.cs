@@ -73,11 +73,7 @@ public class cItem : MonoBehaviour
 		{
 				panelTexturaTransform.GetComponent<UILabel>().text = aTexto;
 		}
-		panelTexturaTransform = transform;
-		if(panelTexturaTransform != null)
-		{
-			panelTexturaTransform.GetComponent<cItem>().indiceElemento =indice;
-		}
+		indiceElemento = indice;
 		
 	}
 	

@@ -27,7 +27,7 @@ public class cPanelDragable : MonoBehaviour {
 		if(Mathf.Abs(dif)>umbral)
 		{
 			// One page toward the drag direction, clamped to 1..3.
-			ind = lastIndex +(1 *  (int)(dif/Mathf.Abs(dif)));
+			ind = lastIndex + (int)(dif/Mathf.Abs(dif));
 			
 			if(ind<=1)
 				ind = 1;

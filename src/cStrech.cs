@@ -31,7 +31,7 @@ public class cStrech : MonoBehaviour {
 		
 		// A square texture matches neither branch and keeps its size.
 		if(newWidth > newHeight)	{
-			float ratio = (float)newHeight / (float)newWidth;
+			float ratio = newHeight / newWidth;
 			newWidth = anchomax;
 			newHeight = anchomax * ratio;
 		}
@@ -39,7 +39,7 @@ public class cStrech : MonoBehaviour {
 		if(newHeight > newWidth)
 		{
 			
-			float ratio = (float)newWidth / (float)newHeight;
+			float ratio = newWidth / newHeight;
 			
 			newHeight = altomax;
 			newWidth = altomax * ratio;

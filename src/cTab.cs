@@ -29,7 +29,7 @@ public class cTab : MonoBehaviour {
 	/// </summary>
 	public void lanzar(){		
 		if(scriptPrincipal){
-			scriptPrincipal.lanzar(transform.gameObject);
+			scriptPrincipal.lanzar(gameObject);
 			scriptPrincipal.scriptProducto.laScrollBar.value = 0;
 		}	
 	}
