@@ -207,10 +207,10 @@ public class GoogleMap2 : MonoBehaviour {
 					if (location.address != string.Empty) {
 						// No "|" is added here because the icon prefix above already ends with an
 						// escaped separator.
-						qs += string.Empty + WWW.UnEscapeURL (location.address);
+						qs += WWW.UnEscapeURL (location.address);
 					}
 					else {
-						qs += string.Empty + WWW.UnEscapeURL (string.Format ("{0},{1}", location.latitude, location.longitude));
+						qs += WWW.UnEscapeURL (string.Format ("{0},{1}", location.latitude, location.longitude));
 					}
 				}
 			}

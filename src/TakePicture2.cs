@@ -144,7 +144,6 @@ public class TakePicture2 : MonoBehaviour, ITrackerEventHandler
 		refProducto.modoProducto = estadoProducto.Informacion;
 		refProducto.texImagenCentralNGUI.mainTexture = refProducto.texNula;
 		refProducto.UILabelImagenCentral.text = string.Empty;
-		refProducto.texImagenCentralNGUI.mainTexture = refProducto.texNula;
 		refProducto.hayTelefono = false;
 		refProducto.telefono = string.Empty;
 		

@@ -34,15 +34,15 @@ public class TestJSON : MonoBehaviour
 		// Nested fields are objects keyed "und" that hold a list. Indexing [0] throws if that list
 		// is empty, and d["..."] throws if the key is absent.
 		var categorias = d["field_item_categoria"] as IDictionary;
-        var cat11 = categorias["und"] as IList;
+        var categoriasUnd = categorias["und"] as IList;
 		
 		//debug
-		print("categorias['tid'][0]: "+((IDictionary)cat11[0])["tid"]);
+		print("categorias['tid'][0]: "+((IDictionary)categoriasUnd[0])["tid"]);
 
 		var imagen_64 = d["field_item_imagen_64"] as IDictionary;
-        var img64211 = imagen_64["und"] as IList;
+        var imagen64Und = imagen_64["und"] as IList;
 		
 		//debug
-		print("imagen_64['value'][0]: "+((IDictionary)img64211[0])["value"]);
+		print("imagen_64['value'][0]: "+((IDictionary)imagen64Und[0])["value"]);
 	}
 }

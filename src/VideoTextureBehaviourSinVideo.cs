@@ -121,11 +121,11 @@ public class VideoTextureBehaviourSinVideo : MonoBehaviour, IVideoBackgroundEven
 
             // Create a new mesh to render the video
 
-            MeshFilter meshFilter = (MeshFilter)GetComponent<MeshFilter>();
+            MeshFilter meshFilter = GetComponent<MeshFilter>();
 
             if (meshFilter == null)
             {
-                meshFilter = (MeshFilter)gameObject.AddComponent<MeshFilter>();
+                meshFilter = gameObject.AddComponent<MeshFilter>();
             }
 
             // m_NumDivisions must be at least 2: with 1, numCols - 1 is 0, and the vertex and UV
