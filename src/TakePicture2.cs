@@ -91,7 +91,7 @@ public class TakePicture2 : MonoBehaviour, ITrackerEventHandler
 			image.ReadPixels(new Rect(0, 0, texCam.width, texCam.height), 0, 0);
 			image.Apply();
 			
-			StartCoroutine(refWebcam.uploadPng(image));
+			StartCoroutine(refWebcam.uploadJpg(image));
 	}
 	
 	//--------------------

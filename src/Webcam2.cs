@@ -116,7 +116,7 @@ public class Webcam2 : MonoBehaviour {
     /// raised here, and the info flag stays up until the product has been shown or the search
     /// fails.
     /// </summary>
-    public IEnumerator uploadPng(Texture2D tex)
+    public IEnumerator uploadJpg(Texture2D tex)
     {
         estadoBuscadoImagen = true;
         estadoBuscadoInfo = true;
